@@ -13,6 +13,7 @@ namespace AldaTor {
         /// </summary>
         public MainWindow() {
             this.InitializeComponent();
+            this.DataContext = new AldaTor.ViewModel.CleanUpVM();
         }
         
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
