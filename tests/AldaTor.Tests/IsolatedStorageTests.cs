@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.IO.IsolatedStorage;
-using AldaTor.ApplicationClass;
 using Xunit;
 
 namespace AldaTor.Tests
