@@ -44,7 +44,7 @@ namespace AldaTor {
                     }
                     //create the log
                     string logFile = path + @"\Log_" + DateTime.Now.ToString("MM dd yyyy hh mm") + @".txt";
-                    using (var fileStream = new System.IO.FileStream(logFile, System.IO.FileMode.OpenOrCreate))
+                    using (var fileStream = new System.IO.FileStream(logFile, System.IO.FileMode.Append))
                     using (var fileWriter = new System.IO.StreamWriter(fileStream))
                     {
                         fileWriter.Write(ex.Message);

@@ -871,7 +871,7 @@ namespace AldaTor.ViewModel
                 }
                 string fileName = folderPath + @"\Log_" + System.DateTime.Now.ToString("MM dd yyyy hh mm") + ".txt";
 
-                using(FileStream fs = new FileStream(fileName, System.IO.FileMode.OpenOrCreate))
+                using(FileStream fs = new FileStream(fileName, System.IO.FileMode.Append))
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
                     sw.Write(ex.Message);
@@ -1067,9 +1067,18 @@ namespace AldaTor.ViewModel
                     this.ScanHeaderText = "SCAN COMPLETED";
                     this.ScanHeaderColor = "MidnightBlue";
                     this.ScanRefreshVisibility = "Visible";
-                    Settings.Default.LastQuickScan = System.DateTime.Now.ToString("g");
-                    Settings.Default.Save();
-                    this.LastQuickScan = Settings.Default.LastQuickScan;
+                    if (this._scanProcessCount > 1)
+                    {
+                        Settings.Default.LastFullScan = System.DateTime.Now.ToString("g");
+                        Settings.Default.Save();
+                        this.LastFullScan = Settings.Default.LastFullScan;
+                    }
+                    else
+                    {
+                        Settings.Default.LastQuickScan = System.DateTime.Now.ToString("g");
+                        Settings.Default.Save();
+                        this.LastQuickScan = Settings.Default.LastQuickScan;
+                    }
                     this._continueTime = false;
                     this.ElapsedTime = "";
                     WriteToLog(this._scanLogText);
@@ -1168,6 +1177,14 @@ namespace AldaTor.ViewModel
                             if (Directory.Exists(folderPath) == true)
                             {
                                 DirectoryInfo diTemp = new DirectoryInfo(folderPath);
+                                foreach (FileInfo currentFile in diTemp.GetFiles())
+                                {
+                                    if (currentFile.LastWriteTime <= DateTime.Now.AddDays(dayCount * -1))
+                                    {
+                                        folderSize = folderSize + currentFile.Length;
+                                        fileCount++;
+                                    }
+                                }
                                 DirectoryInfo[] diTempArray = diTemp.GetDirectories();
                                 foreach (DirectoryInfo diDirectory in diTempArray)
                                 {
@@ -2202,7 +2219,7 @@ namespace AldaTor.ViewModel
                 writeToLog.Add(DateTime.Now + " [:] File Count: " + totalFiles + Environment.NewLine);
                 
                 this.ScanFileSystemTable = table;
-                this.TempFileCount = (totalFiles.ToString("#,#") + "  -  " + FormatSize(totalSize) + " !");
+                this.TempFileCount = (totalFiles.ToString("#,0") + "  -  " + FormatSize(totalSize) + " !");
                 
                 return writeToLog;
             }
@@ -2241,7 +2258,7 @@ namespace AldaTor.ViewModel
             {
                 WriteToLog("Exception: " + ex.Message);
             }
-            return "0 bytes";
+            return size + " bytes";
         }
 
         #endregion
@@ -2497,7 +2514,7 @@ namespace AldaTor.ViewModel
                     {
                         if (!workerThread.CancellationPending)
                         {
-                            this.ClearDirectory(folderPath);
+                            this.ClearDirectory(folderPath, true);
                         }
                         else
                         {
@@ -2511,7 +2528,7 @@ namespace AldaTor.ViewModel
                     {
                         if (!workerThread.CancellationPending)
                         {
-                            this.ClearDirectory(folderPath);
+                            this.ClearDirectory(folderPath, true);
                         }
                         else
                         {
@@ -2525,7 +2542,7 @@ namespace AldaTor.ViewModel
                     {
                         if (!workerThread.CancellationPending)
                         {
-                            this.ClearDirectory(folderPath);
+                            this.ClearDirectory(folderPath, true);
                         }
                         else
                         {
@@ -2539,7 +2556,7 @@ namespace AldaTor.ViewModel
                     {
                         if (!workerThread.CancellationPending)
                         {
-                            this.ClearDirectory(folderPath);
+                            this.ClearDirectory(folderPath, true);
                         }
                         else
                         {
@@ -2553,7 +2570,7 @@ namespace AldaTor.ViewModel
                     {
                         if (!workerThread.CancellationPending)
                         {
-                            this.ClearDirectory(folderPath);
+                            this.ClearDirectory(folderPath, true);
                         }
                         else
                         {
@@ -2567,7 +2584,7 @@ namespace AldaTor.ViewModel
                     {
                         if (!workerThread.CancellationPending)
                         {
-                            this.ClearDirectory(folderPath);
+                            this.ClearDirectory(folderPath, true);
                         }
                         else
                         {
@@ -2581,7 +2598,7 @@ namespace AldaTor.ViewModel
                     {
                         if (!workerThread.CancellationPending)
                         {
-                            this.ClearDirectory(folderPath);
+                            this.ClearDirectory(folderPath, true);
                         }
                         else
                         {
@@ -2602,6 +2619,7 @@ namespace AldaTor.ViewModel
                         clearFolder.StartInfo.Arguments = "InetCpl.cpl,ClearMyTracksByProcess 8";
                         clearFolder.Start();
                         clearFolder.WaitForExit();
+                        clearFolder.Dispose();
 
                         this._cleanLogText += Environment.NewLine + DateTime.Now + " [:] End Process: rundll32.exe; arguments: InetCpl.cpl,ClearMyTracksByProcess 8 " + Environment.NewLine;
 
@@ -2615,6 +2633,7 @@ namespace AldaTor.ViewModel
                         clearFolder.StartInfo.Arguments = "InetCpl.cpl,ClearMyTracksByProcess 2";
                         clearFolder.Start();
                         clearFolder.WaitForExit();
+                        clearFolder.Dispose();
 
                         this._cleanLogText += Environment.NewLine + DateTime.Now + " [:] End Process: rundll32.exe; arguments: InetCpl.cpl,ClearMyTracksByProcess 2 " + Environment.NewLine;
                     }
@@ -2670,9 +2689,18 @@ namespace AldaTor.ViewModel
                     this.CleanOffSet1 = "CadetBlue";
                     this.CleanHeaderColor = "MidnightBlue";
                     this.CleanRefreshVisibility = "Visible";
-                    Settings.Default.LastQuickClean = System.DateTime.Now.ToString("g");
-                    Settings.Default.Save();
-                    this.LastQuickClean = Settings.Default.LastQuickClean;
+                    if (this._cleanProcessCount > 1)
+                    {
+                        Settings.Default.LastFullClean = System.DateTime.Now.ToString("g");
+                        Settings.Default.Save();
+                        this.LastFullClean = Settings.Default.LastFullClean;
+                    }
+                    else
+                    {
+                        Settings.Default.LastQuickClean = System.DateTime.Now.ToString("g");
+                        Settings.Default.Save();
+                        this.LastQuickClean = Settings.Default.LastQuickClean;
+                    }
                     this._continueTime = false;
                     this.ElapsedTime = "";
                     WriteToLog(this._cleanLogText);
@@ -2685,7 +2713,7 @@ namespace AldaTor.ViewModel
             }
         }
 
-        private void ClearDirectory(string dirPath)
+        private void ClearDirectory(string dirPath, bool cacheOnly = false)
         {
             try
             {
@@ -2697,6 +2725,12 @@ namespace AldaTor.ViewModel
                 string[] fileEntries = Directory.GetFiles(dirPath, "*.*", SearchOption.AllDirectories);
                 foreach (string fileName in fileEntries)
                 {
+                    //in a browser's profile only the files under its cache folders are junk
+                    if (cacheOnly && Path.GetDirectoryName(fileName.Substring(dirPath.Length)).IndexOf("cache", StringComparison.OrdinalIgnoreCase) == -1)
+                    {
+                        continue;
+                    }
+
                     if (File.GetLastWriteTime(fileName) < System.DateTime.Now.AddDays(DayCount * -1))
                     {
                         try
@@ -2745,7 +2779,7 @@ namespace AldaTor.ViewModel
                     System.IO.Directory.CreateDirectory(folderPath);
                 }
                 string fileName = folderPath +@"\Log_" + System.DateTime.Now.ToString("MM dd yyyy hh mm") + ".txt";
-                using (FileStream fs = new FileStream(fileName, System.IO.FileMode.OpenOrCreate))
+                using (FileStream fs = new FileStream(fileName, System.IO.FileMode.Append))
                 using (StreamWriter sw = new StreamWriter(fs))
                 {
                     sw.Write(logText);
@@ -2762,6 +2796,7 @@ namespace AldaTor.ViewModel
         {
             try
             {
+                this._cancelFlag = false;
                 if (store != null && store.ReadAttributeXML("", "Settings.xml", "Status") == "1")
                 {
                     if (defragArgs == "-a")
@@ -3006,6 +3041,7 @@ namespace AldaTor.ViewModel
                     }
                 }
                 string output = process.StandardOutput.ReadToEnd();
+                process.Dispose();
 
 
 
@@ -3197,7 +3233,10 @@ namespace AldaTor.ViewModel
         {
             try
             {
-                SHEmptyRecycleBin(IntPtr.Zero, null, RecycleFlags.SHERB_NOCONFIRMATION);
+                if (SHEmptyRecycleBin(IntPtr.Zero, null, RecycleFlags.SHERB_NOCONFIRMATION) != 0)
+                {
+                    return 0;
+                }
                 return 1;
             }
             catch (Win32Exception ex)
