@@ -62,14 +62,9 @@ namespace AldaTor.ViewModel
             }
             set
             {
-                bool isInt = int.TryParse(value, out _lastModifed);
-                if (isInt == false)
+                if (int.TryParse(value, out _lastModifed) == false)
                 {
                     _lastModifed = 0;
-                }
-                else
-	            {
-                    _lastModifed = Int32.Parse(value);
                 }
 
                 OnPropertyChanged("LastModifed");
@@ -410,7 +405,7 @@ namespace AldaTor.ViewModel
             }
             set
             {
-                _lastFullClean = value.ToString();
+                _lastFullClean = value;
                 OnPropertyChanged("LastFullClean");
             }
         }
@@ -701,8 +696,7 @@ namespace AldaTor.ViewModel
             {
                 if (_scanCommand == null)
                 {
-                    Action<object> action = new Action<object>(ScanComputer);
-                    _scanCommand = new RelayCommand(action);
+                    _scanCommand = new RelayCommand(ScanComputer);
                 }
                 return _scanCommand;
             }
@@ -715,8 +709,7 @@ namespace AldaTor.ViewModel
             {
                 if (_fixNowCommand == null)
                 {
-                    Action<object> action = new Action<object>(FixNow);
-                    _fixNowCommand = new RelayCommand(action);
+                    _fixNowCommand = new RelayCommand(FixNow);
                 }
                 return _fixNowCommand;
             }
@@ -729,8 +722,7 @@ namespace AldaTor.ViewModel
             {
                 if (_cleanCommand == null)
                 {
-                    Action<object> action = new Action<object>(CleanPC);
-                    _cleanCommand = new RelayCommand(action);
+                    _cleanCommand = new RelayCommand(CleanPC);
                 }
                 return _cleanCommand;
             }
@@ -743,8 +735,7 @@ namespace AldaTor.ViewModel
             {
                 if (_scanReloadCommand == null)
                 {
-                    Action<object> action = new Action<object>(RefreshScan);
-                    _scanReloadCommand = new RelayCommand(action);
+                    _scanReloadCommand = new RelayCommand(RefreshScan);
                 }
                 return _scanReloadCommand;
             }
@@ -757,8 +748,7 @@ namespace AldaTor.ViewModel
             {
                 if (_cleanReloadCommand == null)
                 {
-                    Action<object> action = new Action<object>(RefreshClean);
-                    _cleanReloadCommand = new RelayCommand(action);
+                    _cleanReloadCommand = new RelayCommand(RefreshClean);
                 }
                 return _cleanReloadCommand;
             }
@@ -771,8 +761,7 @@ namespace AldaTor.ViewModel
             {
                 if (_saveSettingsCommand == null)
                 {
-                    Action<object> action = new Action<object>(SaveSettings);
-                    _saveSettingsCommand = new RelayCommand(action);
+                    _saveSettingsCommand = new RelayCommand(SaveSettings);
                 }
                 return _saveSettingsCommand;
             }
@@ -786,8 +775,7 @@ namespace AldaTor.ViewModel
             {
                 if (_cancelCommand == null)
                 {
-                    Action<object> action = new Action<object>(CancelOperation);
-                    _cancelCommand = new RelayCommand(action);
+                    _cancelCommand = new RelayCommand(CancelOperation);
                 }
                 return _cancelCommand;
             }
@@ -800,8 +788,7 @@ namespace AldaTor.ViewModel
             {
                 if (_cmdPurchaseLink == null)
 	            {
-                    Action<object> action = new Action<object>(PurchaseLicense);
-                    _cmdPurchaseLink = new RelayCommand(action);
+                    _cmdPurchaseLink = new RelayCommand(PurchaseLicense);
 	            }
                 return _cmdPurchaseLink;
             }
@@ -814,8 +801,7 @@ namespace AldaTor.ViewModel
             {
                 if (_cmdEnterKey == null)
 	            {
-                    Action<object> action = new Action<object>(EnterKey);
-                    _cmdEnterKey = new RelayCommand(action);
+                    _cmdEnterKey = new RelayCommand(EnterKey);
             	
 	            }
                 return _cmdEnterKey;
@@ -1034,8 +1020,7 @@ namespace AldaTor.ViewModel
             try
             {
                 Stopwatch stpWatch = Stopwatch.StartNew();
-                List<string> writeToLog = new List<string>();
-                writeToLog = ScanTempFiles();
+                List<string> writeToLog = ScanTempFiles();
                 stpWatch.Stop();
                 writeToLog.Add(System.DateTime.Now + " [:] Elapsed Time: " + stpWatch.Elapsed.TotalMilliseconds.ToString("0.00 ms") + Environment.NewLine + Environment.NewLine);
                 foreach (string line in writeToLog)
@@ -2419,7 +2404,7 @@ namespace AldaTor.ViewModel
                     {
                         foreach (SHQUERYRBINFO rInfo in recycleBinSize)
                         {
-                            recycleBinCount += (int)rInfo.i64NumItems;
+                            recycleBinCount += rInfo.i64NumItems;
                         }
                     }
                     catch (Exception ex)
